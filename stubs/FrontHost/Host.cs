@@ -33,6 +33,7 @@ namespace FrontHost
         private readonly Named _restaurant = new Named("Ресторан");
         private readonly Named _terminal = new Named("Касса 1");
         private readonly Named _newPay = new Named("NewPay");
+        private readonly IPaymentType[] _paymentTypes;
         private readonly IExternalPaymentProcessor _processor = new NewPayPaymentProcessor();
         private readonly IFrontPlugin _plugin;
         private Order _order = new Order(0);
@@ -42,6 +43,7 @@ namespace FrontHost
         {
             _output = TextWriter.Synchronized(output);
             _configs = configs;
+            _paymentTypes = new IPaymentType[] { new Named("Наличные"), _newPay };
             Api.Log = this;
             Api.Operations = this;
             Api.Notifications = this;
@@ -131,7 +133,7 @@ namespace FrontHost
 
         public ITerminal GetHostTerminal() => _terminal;
 
-        public IReadOnlyList<IPaymentType> GetPaymentTypes() => new[] { new Named("Наличные"), _newPay };
+        public IReadOnlyList<IPaymentType> GetPaymentTypes() => _paymentTypes;
 
         public IOrder GetOrderById(Guid orderId) => _order.Id == orderId ? _order : null;
 
