@@ -51,8 +51,9 @@ namespace Plugin.NewPay.Tests
         }
 
         [Fact]
-        public void Return_RefundsOnce_UnknownNotFound_NoServerFails()
+        public void Return_RefundsOnce_UnknownNotFound_NoDataOrServerFails()
         {
+            Assert.Contains("> PaymentActionFailedException", _host.Run("order 100", "return 100"));
             var saleToken = PaidSale();
             Assert.Contains("INFO Возврат средств:", _host.Run("return 100 " + saleToken));
             Assert.Contains("INFO Операция уже в статусе возврата.", _host.Run("return 100 " + saleToken));

@@ -224,6 +224,7 @@ namespace Plugin.NewPay.App.Processors
             catch (Exception e)
             {
                 Log.Error(e, "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMEssage}", e.Message);
+                throw new PaymentActionFailedException(e.Message);
             }
         }
 
