@@ -58,7 +58,7 @@ namespace Plugin.NewPay {
         /// </summary>
         private static void BeforeStats()
         {
-            var creidantial = PluginContext.Credentials;
+            var credentials = PluginContext.Credentials;
             Serilog.Log.Information("HostRestaurant:{HostRestaurant}", PluginContext.Operations.GetHostRestaurant().ToJson(Formatting.Indented));
             try
             {
