@@ -13,6 +13,7 @@ using Plugin.NewPay.App.Models;
 using Plugin.NewPay.App.Processors.Handlers.NewPayHandlers;
 using Plugin.NewPay.App.Processors.State;
 using Plugin.NewPay.App.Wpf.Views;
+using Plugin.Extension;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Organization;
@@ -32,12 +33,12 @@ namespace Plugin.NewPay.App.Processors
         /// <summary>
         /// Ключ системы оплаты.
         /// </summary>
-        public string PaymentSystemKey => "new_pay_key";
+        public string PaymentSystemKey => Consts.NewPayTypeKey;
 
         /// <summary>
         /// Наименование системы оплаты.
         /// </summary>
-        public string PaymentSystemName => "NewPay";
+        public string PaymentSystemName => Consts.NewPayTypeName;
 
         /// <summary>
         /// Регистрация системы оплаты NewPay.
@@ -45,10 +46,10 @@ namespace Plugin.NewPay.App.Processors
         /// <returns></returns>
         public static IDisposable Register()
         {
-            IDisposable d = null;
+            IDisposable registration = null;
             try
             {
-                d = PluginContext.Operations.RegisterPaymentSystem(new NewPayPaymentProcessor(), false);
+                registration = PluginContext.Operations.RegisterPaymentSystem(new NewPayPaymentProcessor(), false);
                 Log.Information("{PaymentProcessorName} was registered.", nameof(NewPayPaymentProcessor));
             }
             catch (LicenseRestrictionException ex)
@@ -62,7 +63,7 @@ namespace Plugin.NewPay.App.Processors
 
 
 
-            return d;
+            return registration;
         }
 
         /// <summary>
@@ -178,7 +179,7 @@ namespace Plugin.NewPay.App.Processors
                 }
                 if (returnResponse.Code != ResponseCode.Success)
                 {
-                    if (((ResponseBase)returnResponse).CodeError == ResponseCodeError.TransactionRefund)
+                    if (returnResponse.CodeError == ResponseCodeError.TransactionRefund)
                     {
                         Log.Information("Операция уже в статусе возврата.");
                         try
@@ -193,7 +194,7 @@ namespace Plugin.NewPay.App.Processors
 
                         return;
                     }
-                    else if (((ResponseBase)returnResponse).CodeError == ResponseCodeError.OrderNotFound)
+                    else if (returnResponse.CodeError == ResponseCodeError.OrderNotFound)
                     {
                         Log.Information("Операция не найдена.");
                         try
@@ -223,7 +224,7 @@ namespace Plugin.NewPay.App.Processors
             }
             catch (Exception e)
             {
-                Log.Error(e, "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMEssage}", e.Message);
+                Log.Error(e, "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMessage}", e.Message);
                 throw new PaymentActionFailedException(e.Message);
             }
         }
